@@ -99,6 +99,11 @@ namespace UnityEngine
             return components.OfType<T>().FirstOrDefault();
         }
 
+        public T[] GetComponents<T>()
+        {
+            return components.OfType<T>().ToArray();
+        }
+
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.Objects.Where(o => o.tag == tag).ToArray();
