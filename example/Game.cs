@@ -31,6 +31,7 @@ public static class Game
         Debug.output = Log;
         Scenes.Register();
         UnityEngine.Random.InitState(0);
+        Engine.QuitRequested = false;
         Engine.LoadScene("StartScene");
         Print("scene: StartScene");
     }

@@ -108,7 +108,7 @@ public class EnemyAI : MonoBehaviour
         }
         // Picks a facing from the dominant axis: animator states 0 up, 1 down, 2 left, 3 right,
         // plus 4 while attacking.
-        if (direction.x > direction.y)
+        if (Mathf.Abs(direction.x) > Mathf.Abs(direction.y))
         {
             if (direction.x > 0)
             {

@@ -69,8 +69,8 @@ public class SpawnManager : MonoBehaviour
         GameObject enemy = Instantiate(obj,vector3, Quaternion.identity);
         enemy.GetComponent<EnemyAI>().target = target.transform;
         enemy.GetComponent<Generator>().resourceManager = this.resourceManager;
-        // Health scaling is applied to the spawned instance before its Start runs.
-        enemy.GetComponent<Utils.DestroyableObject>()._healthPoints *= 1.2f;
+        // Health scaling raises the spawned instance's maximum, which its Start then fills.
+        enemy.GetComponent<Utils.DestroyableObject>().healthMaximum *= 1.2f;
 
     }
     

@@ -251,6 +251,10 @@ namespace AttackTower
 
         private void TurnTower(GameObject enemy)
         {
+            Vector2 direction = enemy.transform.position - transform.position;
+            float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+            // Subtracts 90 degrees because the sprite points along +Y while Atan2 measures from +X.
+            transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, angle - 90));
         }
 
         private void RenderRangeCircle()

@@ -20,7 +20,7 @@ namespace Utils
         // Start is called before the first frame update
         void Start()
         {
-            // Health always starts full, overwriting any value set before Start.
+            // Health always starts full, at a maximum that may be raised before Start.
             _healthPoints = healthMaximum;
         }
 

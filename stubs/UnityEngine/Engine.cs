@@ -27,7 +27,7 @@ namespace UnityEngine
 
         public static string SceneName { get; private set; }
 
-        public static bool QuitRequested { get; internal set; }
+        public static bool QuitRequested { get; set; }
 
         /// <summary>The live objects of the scene, prefabs left out.</summary>
         public static IEnumerable<GameObject> Objects => objects.Where(o => o.InScene).ToList();
