@@ -71,18 +71,15 @@ namespace Pathfinding
 
             bool reached = cameFrom.ContainsKey(goal);
             var last = reached ? goal : closest;
-            for (var cell = last; ; cell = cameFrom[cell])
+            // The start cell's centre is left out, so that a repath never walks back.
+            for (var cell = last; cell != from; cell = cameFrom[cell])
             {
                 path.vectorPath.Insert(0, Centre(cell));
-                if (cell == from)
-                {
-                    break;
-                }
             }
             path.vectorPath.Insert(0, start);
-            if (reached)
+            if (reached || last == from)
             {
-                path.vectorPath.Add(end);
+                path.vectorPath.Add(reached ? end : Centre(from));
             }
             callback(path);
             return path;
