@@ -124,7 +124,7 @@ public static class Scenes
         ai.targetLayer = Mask(TowerLayer, GeneratorLayer);
         ai.towerLayerMask = Mask(TowerLayer);
         ai.speed = 1.5f;
-        ai.attackDamage = 20;
+        ai.attackDamage = 5;
         enemy.AddComponent<Generator>().GeneratorType = Generator.Type.FluxGenerator;
         enemy.AddComponent<DestroyableObject>().healthMaximum = health;
         return enemy;
