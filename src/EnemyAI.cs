@@ -90,6 +90,8 @@ public class EnemyAI : MonoBehaviour
         if (_currentWaypoint >= _path.vectorPath.Count)
         {
             _reacheEndOfPath = true;
+            // Standing at the end of its path, the enemy still damages a target within attackRange.
+            AttackTarget();
             return;
         }
         else
