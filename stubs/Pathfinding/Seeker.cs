@@ -19,7 +19,7 @@ namespace Pathfinding
     {
         /// <summary>The layers whose non-trigger colliders block a cell, as the library's graph would set them.</summary>
         public LayerMask obstacles;
-        public int searchMargin = 10;
+        private const int SearchMargin = 10;
 
         /// <summary>Paths are computed at once, so the seeker is never busy.</summary>
         public bool IsDone() => true;
@@ -42,8 +42,8 @@ namespace Pathfinding
                 return path;
             }
 
-            int minX = Math.Min(from.x, goal.x) - searchMargin, maxX = Math.Max(from.x, goal.x) + searchMargin;
-            int minY = Math.Min(from.y, goal.y) - searchMargin, maxY = Math.Max(from.y, goal.y) + searchMargin;
+            int minX = Math.Min(from.x, goal.x) - SearchMargin, maxX = Math.Max(from.x, goal.x) + SearchMargin;
+            int minY = Math.Min(from.y, goal.y) - SearchMargin, maxY = Math.Max(from.y, goal.y) + SearchMargin;
             var cameFrom = new Dictionary<(int, int), (int, int)> {[from] = from};
             var cost = new Dictionary<(int, int), int> {[from] = 0};
             var open = new PriorityQueue<(int x, int y), int>();

@@ -1,7 +1,6 @@
 // Stand-in for the Unity player loop and scene handling: the host side that the example drives
 // (register a scene, load it, run a frame, list what is in the scene). Not part of Unity's API.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

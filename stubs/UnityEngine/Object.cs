@@ -1,10 +1,8 @@
 // Stand-in for UnityEngine's object model (Object, GameObject, Component, MonoBehaviour, Transform):
 // not the engine, only the members that src calls, with Unity's behaviour in its plainest form.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
