@@ -107,12 +107,8 @@ public static class Game
         var cursor = Camera.main != null ? Camera.main.ScreenToWorldPoint(Input.mousePosition) : Input.mousePosition;
         var candidates = Engine.Objects.SelectMany(o => o.GetComponents<Component>())
             .Where(c => c.GetType().GetMethod(method, Type.EmptyTypes) != null).ToList();
-        var target = candidates.FirstOrDefault(c =>
-        {
-            var box = c.GetComponent<BoxCollider2D>();
-            return box != null && Math.Abs(cursor.x - c.transform.position.x) < box.size.x / 2
-                               && Math.Abs(cursor.y - c.transform.position.y) < box.size.y / 2;
-        }) ?? candidates.FirstOrDefault();
+        var underCursor = Physics2D.OverlapCircleAll(cursor, 0, ~0).Select(c => c.gameObject).ToList();
+        var target = candidates.FirstOrDefault(c => underCursor.Contains(c.gameObject)) ?? candidates.FirstOrDefault();
         if (target == null)
         {
             Print("no button " + method + " in the scene");
