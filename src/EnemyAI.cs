@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Pathfinding;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
@@ -34,7 +33,7 @@ public class EnemyAI : MonoBehaviour
 
     private Path _path;
     private int _currentWaypoint;
-    private bool _reacheEndOfPath;
+    private bool _reachedEndOfPath;
     private Seeker _seeker;
     private Collider2D _collider;
     // Start is called before the first frame update
@@ -74,12 +73,12 @@ public class EnemyAI : MonoBehaviour
 
     private void Update()
     {
-        float currnetMoveSpeedMultiplyer = 1f;
+        float currentMoveSpeedMultiplier = 1f;
         // Slow lasts slowEffectDuration seconds of real time from slowEffectSet, independent of
         // time scale.
         if (slowEffectSet + slowEffectDuration >= Time.realtimeSinceStartup)
         {
-            currnetMoveSpeedMultiplyer = slowEffectMultiplier;
+            currentMoveSpeedMultiplier = slowEffectMultiplier;
         }
         
         if (_path == null)
@@ -89,20 +88,20 @@ public class EnemyAI : MonoBehaviour
 
         if (_currentWaypoint >= _path.vectorPath.Count)
         {
-            _reacheEndOfPath = true;
+            _reachedEndOfPath = true;
             // Standing at the end of its path, the enemy still damages a target within attackRange.
             AttackTarget();
             return;
         }
         else
         {
-            _reacheEndOfPath = false;
+            _reachedEndOfPath = false;
         }
 
         Vector2 position =  _path.vectorPath[_currentWaypoint];
-        Vector3 direction = (Vector3)(position - new Vector2(transform.position.x, transform.position.y)).normalized; 
+        Vector3 direction = (position - new Vector2(transform.position.x, transform.position.y)).normalized; 
         
-        int xMove = 0;
+        int animationState = 0;
         
         if (isAttacking)
         {
@@ -114,32 +113,32 @@ public class EnemyAI : MonoBehaviour
         {
             if (direction.x > 0)
             {
-                xMove = 3;
+                animationState = 3;
             }
             else
             {
-                xMove = 2;
+                animationState = 2;
             }
         } else
         {
             if (direction.y > 0)
             {
-                xMove = 0;
+                animationState = 0;
             }
             else
             {
-                xMove = 1;
+                animationState = 1;
             }
         }
         
         if(isAttacking)
-            xMove += 4;
-        animator.SetInteger("state",xMove);
+            animationState += 4;
+        animator.SetInteger("state",animationState);
         
         // Snaps to the waypoint when it is within one frame's step, then advances, avoiding
         // overshoot.
         if (Vector2.Distance(transform.position, _path.vectorPath[_currentWaypoint]) <
-            Time.deltaTime * speed * currnetMoveSpeedMultiplyer)
+            Time.deltaTime * speed * currentMoveSpeedMultiplier)
         {
             transform.position = position;
             _currentWaypoint++;
@@ -147,7 +146,7 @@ public class EnemyAI : MonoBehaviour
         }
         else
         {
-            transform.position += Time.deltaTime * direction * speed * currnetMoveSpeedMultiplyer;
+            transform.position += Time.deltaTime * direction * speed * currentMoveSpeedMultiplier;
         }
         
         AttackTarget();
@@ -208,22 +207,21 @@ public class EnemyAI : MonoBehaviour
     public void SelectTarget()
     {
         Collider2D[] near = Physics2D.OverlapCircleAll(transform.position, range, targetLayer);
-        List<GameObject> nextTargets = new List<GameObject>();
 
         GameObject nearestTarget = null;
         
-        foreach (var game in near)
+        foreach (var hit in near)
         {
             if (nearestTarget == null)
             {
-                nearestTarget = game.gameObject;
+                nearestTarget = hit.gameObject;
             }
             else
             {
                 float currentDistance = Vector2.Distance(transform.position, nearestTarget.transform.position);
-                if ((Vector2.Distance(transform.position, game.gameObject.transform.position)) < currentDistance)
+                if ((Vector2.Distance(transform.position, hit.gameObject.transform.position)) < currentDistance)
                 {
-                    nearestTarget = game.gameObject;
+                    nearestTarget = hit.gameObject;
                 }
             }
         }
