@@ -24,7 +24,7 @@ public class GameManager : MonoBehaviour
     private void Update()
     {
         showRepairState.text = ((int) repairState) + "%";
-        currentPlayTime += 1 * Time.deltaTime;
+        currentPlayTime += Time.deltaTime;
         // Reaching maxPlaytime wins the game by loading the win scene.
         if (currentPlayTime >= maxPlaytime)
         {

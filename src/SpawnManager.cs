@@ -59,14 +59,13 @@ public class SpawnManager : MonoBehaviour
 
     public void SpawnEnemy(GameObject cloneObject, GameObject spawnArea)
     {
-        GameObject obj = cloneObject;
-        Vector3 vector3 = spawnArea.transform.position;
+        Vector3 position = spawnArea.transform.position;
         // The int overload of Random.Range excludes the upper bound, so offsets are whole units
         // from -spawnRadius to spawnRadius-1.
-        vector3.x = vector3.x + UnityEngine.Random.Range(-spawnRadius, spawnRadius);
-        vector3.y = vector3.y + UnityEngine.Random.Range(-spawnRadius, spawnRadius);
+        position.x = position.x + UnityEngine.Random.Range(-spawnRadius, spawnRadius);
+        position.y = position.y + UnityEngine.Random.Range(-spawnRadius, spawnRadius);
         
-        GameObject enemy = Instantiate(obj,vector3, Quaternion.identity);
+        GameObject enemy = Instantiate(cloneObject,position, Quaternion.identity);
         enemy.GetComponent<EnemyAI>().target = target.transform;
         enemy.GetComponent<Generator>().resourceManager = this.resourceManager;
         // Health scaling raises the spawned instance's maximum, which its Start then fills.
