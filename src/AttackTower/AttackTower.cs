@@ -295,10 +295,10 @@ namespace AttackTower
         {
             var diffX = (tower.transform.position.x - enemy.transform.position.x) / 2;
             var diffY = (tower.transform.position.y - enemy.transform.position.y) / 2;
-            var diff = Vector2.Distance(tower.transform.position, enemy.transform.position);
+            var distance = Vector2.Distance(tower.transform.position, enemy.transform.position);
 
             slowCast.transform.position = new Vector3(tower.transform.position.x - diffX, tower.transform.position.y - diffY, 0);
-            slowCast.transform.localScale = new Vector3(1, diff / 2, 1);
+            slowCast.transform.localScale = new Vector3(1, distance / 2, 1);
             var angle = Mathf.Atan2(diffY, diffX) * Mathf.Rad2Deg;
             slowCast.transform.rotation = Quaternion.Euler(new Vector3(0, 0, angle + 90));
         }

@@ -359,7 +359,7 @@ namespace Building
         }
 
         /// <summary>
-        /// Flux is always passed as zero by the callers shown, so only iridium and photon cost
+        /// Flux is always passed as zero by the callers below, so only iridium and photon cost
         /// limit building.
         /// </summary>
         private bool EnoughResources(float photon, float iridium, float flux)

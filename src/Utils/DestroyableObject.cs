@@ -41,9 +41,9 @@ namespace Utils
             }
         }
 
-        public void AddDamage(float addDamage)
+        public void AddDamage(float damage)
         {
-            _healthPoints -= addDamage;
+            _healthPoints -= damage;
             // Zero health counts as dead, and each call below zero calls Kill again until the
             // object is gone.
             if (_healthPoints <= 0)
